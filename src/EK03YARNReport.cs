@@ -1,0 +1,86 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Dynamic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using System.Data;
+using System.Data.SqlClient;
+using System.Data.OracleClient;
+
+using ReflectionStudio.Core.Events;
+using ReflectionStudio.Core.Database;
+using ReflectionStudio.Core.Excel;
+using ReflectionStudio.Components.UserControls;
+
+namespace WPFExcelReport
+{
+    public class EK03YARNReport : BaseReport
+    {
+        private string strCompany;
+        private string strExcelFile;
+        public EK03YARNReport()
+            : base()
+        {
+        }
+        public EK03YARNReport(Dictionary<string, Object> dicParamater)
+            : base(dicParamater)
+        {
+            // The order of this list sets the column order in the sheet, and it matches the grid
+            // columns except REMARK.
+            columns.Add("VORDERDATE");
+            columns.Add("HLTNUM");
+            columns.Add("ABPART");
+            columns.Add("ABPVAR");
+            columns.Add("LSNAME1");
+            columns.Add("ABPSOLLMENGE5");
+            columns.Add("ABPAUFKRS");
+            columns.Add("ABPAUFLFD");
+            columns.Add("ABPAUFPOS");
+            columns.Add("VKPAUFKRS");
+            columns.Add("VKPAUFLFD");
+            columns.Add("VKPAUFPOS");
+            columns.Add("SENDDATE");
+            columns.Add("ABPLIEFDAT");
+            columns.Add("VKPMENGE1");
+            // The constructor requires the "Company" and "ExcelFile" keys; a missing key throws
+            // here.
+            strCompany = dicParamater["Company"].ToString().Trim();
+            strExcelFile = dicParamater["ExcelFile"].ToString().Trim();
+        }
+
+        public void WriteExcelReport(string fileType)
+        {
+            Queue que = new Queue();
+            string v_SHEETNAME = "";
+            string strTime = "";
+            string strPicName = "EK03YARN";
+
+            // This replaces the ExcelFile value read in the constructor, so the fixed template is
+            // always used.
+            strExcelFile = @"ZENVAREL\ZENVARELPlanningReport.xls";
+            string strExcelFullPath = @"C:\intex.w\Report\" + strExcelFile;
+            exAgent.Open(strExcelFullPath);
+            exAgent.Company = strCompany;
+            exAgent.strExcelFile = strExcelFile;
+            // Month and day are not zero-padded, so month 3 and day 5 add "35" to the year.
+            string str = DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString() + DateTime.Now.Day.ToString();
+
+            v_SHEETNAME = @"Planning\采购\EK" + str + ".xls";
+            // The colons are removed so the time can be used inside a name.
+            strTime = DateTime.Now.ToShortTimeString().Replace(":", "");
+            //EndCreateXLT
+            exAgent.CreateNewSheet(v_SHEETNAME, strPicName, strTime);
+            DataTable dwtab = dsSource.Tables["ABPOS"];
+            // The ABPOS rows are written starting at row 2, column 1.
+            FillInData(columns, dsSource.Tables["ABPOS"], 2, 1);
+            // Save and Close release the workbook opened above.
+            if (exAgent != null)
+            {
+                exAgent.Save();
+                exAgent.Close();
+            }
+        }
+    }
+}
