@@ -346,7 +346,7 @@ namespace WPFExcelReport
             // once, when the copy is written back.
             DataRow dwABPOS2 = dwABPOS.Table.Clone().NewRow();
             dwABPOS2.ItemArray = dwABPOS.ItemArray;
-            ABPOS = ThreadCount.ToString() + ": " + dwABPOS2["ABPAUFKRS"].ToString() + "." + dwABPOS2["ABPAUFLFD"].ToString() + "." + dwABPOS2["ABPAUFPOS"].ToString();
+            ABPOS = ThreadID.ToString() + ": " + dwABPOS2["ABPAUFKRS"].ToString() + "." + dwABPOS2["ABPAUFLFD"].ToString() + "." + dwABPOS2["ABPAUFPOS"].ToString();
             try
             {
                 String A_VKPCHARGE = "";     //客单收费标志
