@@ -260,7 +260,24 @@ namespace WPFExcelReport
                                              "FROM  EKPOS P " +
                                              "JOIN LIEFDAT L ON P.EKPLIEFNR=L.LSLIEFNR " +
                                              "JOIN GSDAT B ON p.ekpmandant = b.gsmandant and p.ekpart = b.gsart and p.ekpvar = b.gsvar "+
-                                             " WHERE EKPSA<>'AJ' AND EKPARTGR='1' ORDER BY  1,2,3";
+                                             " WHERE EKPSA<>'AJ' AND EKPARTGR='1' ";
+                // Each criterion that is given narrows the query; an empty one does not filter.
+                if (strABAUFKRS != "")
+                {
+                    orcReadCommand2.CommandText += "AND EKPAUFKRS=:ABPAUFKRS ";
+                    orcReadCommand2.Parameters.Add("ABPAUFKRS", OracleType.VarChar).Value = strABAUFKRS;
+                }
+                if (strABAUFLFD != "")
+                {
+                    orcReadCommand2.CommandText += "AND EKPAUFLFD=:ABPAUFLFD ";
+                    orcReadCommand2.Parameters.Add("ABPAUFLFD", OracleType.VarChar).Value = strABAUFLFD;
+                }
+                if (strABAUFPOS != "")
+                {
+                    orcReadCommand2.CommandText += "AND EKPAUFPOS=:ABPAUFPOS ";
+                    orcReadCommand2.Parameters.Add("ABPAUFPOS", OracleType.VarChar).Value = strABAUFPOS;
+                }
+                orcReadCommand2.CommandText += "ORDER BY  1,2,3";
                 ret = Connect2Proxy(orcReadCommand2);
                 
                 if (ret.Tables.Count > 0)

@@ -47,6 +47,10 @@ public class QueryTests
         DataRow reserved = setUI.ABPOS.Rows[0], other = setUI.ABPOS.Rows[1];
         Assert.Equal(new object[] { "EK", "000101", "001", "红色", "华纺纱厂", "40S/1", 1250m },
             new[] { "ABPAUFKRS", "ABPAUFLFD", "ABPAUFPOS", "ABPFARBE", "LSNAME1", "HLTNUM", "ABPSOLLMENGE5" }.Select(c => reserved[c]));
+        // The criteria narrow the query to the order set, running number and position given.
+        DataRow criteria = setUI.ABPOS.NewRow();
+        criteria["ABPAUFKRS"] = "EK"; criteria["ABPAUFLFD"] = "000102"; criteria["ABPAUFPOS"] = "001";
+        Assert.Equal(new object[] { "000102" }, data.GetEKPOS(criteria).Tables[0].Rows.Cast<DataRow>().Select(r => r["ABPAUFLFD"]));
 
         Dispatch(sqlFile, reserved, other);
 
