@@ -62,24 +62,30 @@ namespace WPFExcelReport
             strExcelFile = @"ZENVAREL\ZENVARELPlanningReport.xls";
             string strExcelFullPath = @"C:\intex.w\Report\" + strExcelFile;
             exAgent.Open(strExcelFullPath);
-            exAgent.Company = strCompany;
-            exAgent.strExcelFile = strExcelFile;
-            // Month and day are not zero-padded, so month 3 and day 5 add "35" to the year.
-            string str = DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString() + DateTime.Now.Day.ToString();
-
-            v_SHEETNAME = @"Planning\采购\EK" + str + ".xls";
-            // The colons are removed so the time can be used inside a name.
-            strTime = DateTime.Now.ToShortTimeString().Replace(":", "");
-            //EndCreateXLT
-            exAgent.CreateNewSheet(v_SHEETNAME, strPicName, strTime);
-            DataTable dwtab = dsSource.Tables["ABPOS"];
-            // The ABPOS rows are written starting at row 2, column 1.
-            FillInData(columns, dsSource.Tables["ABPOS"], 2, 1);
-            // Save and Close release the workbook opened above.
-            if (exAgent != null)
+            try
             {
+                exAgent.Company = strCompany;
+                exAgent.strExcelFile = strExcelFile;
+                // Month and day are zero-padded, so each day gives its own file name.
+                string str = DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString("00") + DateTime.Now.Day.ToString("00");
+
+                v_SHEETNAME = @"Planning\采购\EK" + str + ".xls";
+                // The colons are removed so the time can be used inside a name.
+                strTime = DateTime.Now.ToShortTimeString().Replace(":", "");
+                //EndCreateXLT
+                exAgent.CreateNewSheet(v_SHEETNAME, strPicName, strTime);
+                DataTable dwtab = dsSource.Tables["ABPOS"];
+                // The ABPOS rows are written starting at row 2, column 1.
+                FillInData(columns, dsSource.Tables["ABPOS"], 2, 1);
                 exAgent.Save();
-                exAgent.Close();
+            }
+            finally
+            {
+                // Close releases the workbook opened above, also when writing the report fails.
+                if (exAgent != null)
+                {
+                    exAgent.Close();
+                }
             }
         }
     }

@@ -34,7 +34,7 @@ public class ReportTests
         excelAgent.exAgent = new EK03YARNData(dicParamater).exAgent;
         excelAgent.WriteExcelReport("EXCEL");
 
-        string saved = @"C:\intex.w\Report\Planning\采购\EK" + DateTime.Now.Year + DateTime.Now.Month + DateTime.Now.Day + ".xls";
+        string saved = @"C:\intex.w\Report\Planning\采购\EK" + DateTime.Now.ToString("yyyyMMdd") + ".xls";
         using (FileStream file = File.OpenRead(saved))
         {
             ISheet sheet = new HSSFWorkbook(file).GetSheetAt(1);
