@@ -52,7 +52,6 @@ namespace WPFExcelReport
 
         public void WriteExcelReport(string fileType)
         {
-            Queue que = new Queue();
             string v_SHEETNAME = "";
             string strTime = "";
             string strPicName = "EK03YARN";
@@ -74,7 +73,6 @@ namespace WPFExcelReport
                 strTime = DateTime.Now.ToShortTimeString().Replace(":", "");
                 //EndCreateXLT
                 exAgent.CreateNewSheet(v_SHEETNAME, strPicName, strTime);
-                DataTable dwtab = dsSource.Tables["ABPOS"];
                 // The ABPOS rows are written starting at row 2, column 1.
                 FillInData(columns, dsSource.Tables["ABPOS"], 2, 1);
                 exAgent.Save();

@@ -299,11 +299,9 @@ namespace WPFExcelReport
                         // maps each character back to one byte, and GB2312 then decodes those
                         // bytes correctly.
                         Byte[] strArr = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(dw["ABPFARBE"].ToString().Trim());
-                        string sss = System.Text.Encoding.GetEncoding("gb2312").GetString(strArr); 
-                        dw["ABPFARBE"] = sss;
+                        dw["ABPFARBE"] = System.Text.Encoding.GetEncoding("gb2312").GetString(strArr);
                         strArr = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(dw["LSNAME1"].ToString().Trim());
-                        sss = System.Text.Encoding.GetEncoding("gb2312").GetString(strArr);
-                        dw["LSNAME1"] = sss;
+                        dw["LSNAME1"] = System.Text.Encoding.GetEncoding("gb2312").GetString(strArr);
                     }
                     // The result is only returned when the query yields a table; otherwise an
                     // empty DataSet comes back.
@@ -324,8 +322,6 @@ namespace WPFExcelReport
             DataSet ret = base.GetVKPOS(dwABPOS);
 
             String A_VKPCHARGE = "";     
-            String v_AUFKRS = "";
-            String v_ordaufpos = "";
 
             // Only reservations in ABAUFM are considered, and only those of type "K" fill in the
             // customer order fields.
@@ -366,12 +362,7 @@ namespace WPFExcelReport
             ABPOS = ThreadID.ToString() + ": " + dwABPOS2["ABPAUFKRS"].ToString() + "." + dwABPOS2["ABPAUFLFD"].ToString() + "." + dwABPOS2["ABPAUFPOS"].ToString();
             try
             {
-                String A_VKPCHARGE = "";     //客单收费标志
-                
-                String v_AUFKRS = "";
-                String v_ordaufpos = "";
-
-                DataSet vkpos = GetVKPOS(dwABPOS2);
+                GetVKPOS(dwABPOS2);
             }
             catch (Exception e)
             {
