@@ -112,7 +112,7 @@ namespace WPFExcelReport
 
                 dwUIABPOS["ABPZUGET"] = "0";
                     
-                dwUIABPOS["ABPART"] = txtArticle.Text.ToString().Trim();
+                dwUIABPOS["ABPART"] = txtArticle.Text.Trim();
                 
                 setResult = m_Data.GetEKPOS(dwUIABPOS);
                 // Every returned table is merged into setUI by name, which is why GetEKPOS renames
@@ -336,7 +336,7 @@ namespace WPFExcelReport
                     {
                         dwABPOS["VKPAUFKRS"] = dwAUFK["ABAVKAUFKRS"];
                         dwABPOS["VKPAUFLFD"] = dwAUFK["ABAVKAUFLFD"];
-                        dwABPOS["VKPAUFPOS"] = dwAUFK["ABAVKAUFPOS"]; ;
+                        dwABPOS["VKPAUFPOS"] = dwAUFK["ABAVKAUFPOS"];
                         dwABPOS["KDKUNDNA"] = dwAUFK["KDKUNDNA"];
                         dwABPOS["ABARESQTY"] = dwAUFK["ABARESQTY"];
                         dwABPOS["VKPMENGE1"] = dwAUFK["VKPMENGE1"];
