@@ -52,7 +52,7 @@ namespace WPFExcelReport
 
         public void WriteExcelReport(string fileType)
         {
-            string v_SHEETNAME = "";
+            string v_FILENAME = "";
             string strTime = "";
             string strPicName = "EK03YARN";
 
@@ -68,11 +68,11 @@ namespace WPFExcelReport
                 // Month and day are zero-padded, so each day gives its own file name.
                 string str = DateTime.Now.Year.ToString() + DateTime.Now.Month.ToString("00") + DateTime.Now.Day.ToString("00");
 
-                v_SHEETNAME = @"Planning\采购\EK" + str + ".xls";
+                v_FILENAME = @"Planning\采购\EK" + str + ".xls";
                 // The colons are removed so the time can be used inside a name.
                 strTime = DateTime.Now.ToShortTimeString().Replace(":", "");
                 //EndCreateXLT
-                exAgent.CreateNewSheet(v_SHEETNAME, strPicName, strTime);
+                exAgent.CreateNewSheet(v_FILENAME, strPicName, strTime);
                 // The ABPOS rows are written starting at row 2, column 1.
                 FillInData(columns, dsSource.Tables["ABPOS"], 2, 1);
                 exAgent.Save();
